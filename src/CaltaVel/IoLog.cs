@@ -78,7 +78,7 @@ namespace Dorvitec.Io
                 return;
             }
             StreamWriter sw;
-            sw = new StreamWriter(dir + "\\" + DateTime.Today.ToString("yyyyMMdd") + ".log", true, Encoding.UTF8);
+            sw = new StreamWriter(dir + Path.DirectorySeparatorChar + DateTime.Today.ToString("yyyyMMdd") + ".log", true, Encoding.UTF8);
             sw.WriteLine(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : [" + source + "] " + message);
             sw.Close();
         }
@@ -98,7 +98,7 @@ namespace Dorvitec.Io
                 return;
             }
             StreamWriter sw;
-            sw = new StreamWriter(dir + "\\" + DateTime.Today.ToString("yyyyMMdd") + ".log", true, Encoding.UTF8);
+            sw = new StreamWriter(dir + Path.DirectorySeparatorChar + DateTime.Today.ToString("yyyyMMdd") + ".log", true, Encoding.UTF8);
             sw.WriteLine(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : [" + source + "] 异常产生。 来源:" + ex.Source + " 消息:" + ex.Message + " 方法:" + ex.TargetSite.Name + " 堆栈:" + ex.StackTrace);
             sw.Close();
         }

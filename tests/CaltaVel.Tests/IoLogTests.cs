@@ -24,6 +24,7 @@ namespace CaltaVel.Tests
         [Fact]
         public void WriteLogAppendsMessageThenExceptionLine()
         {
+            GlobalResource.IoLogFileIsDate = false;
             string file = Path.GetTempFileName();
             IoLog.WriteLog(file, "App", "你好");
             IoLog.WriteLog(file, "App", Thrown());
@@ -31,6 +32,21 @@ namespace CaltaVel.Tests
             Assert.Equal(2, lines.Length);
             Assert.Matches(Stamp + "你好$", lines[0]);
             Assert.Matches(Stamp + "异常产生.* 消息:坏了 方法:Thrown ", lines[1]);
+        }
+
+        [Fact]
+        public void DateLogAppendsToTodaysFileInsideFolder()
+        {
+            GlobalResource.IoLogFileIsDate = true;
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            IoLog.WriteLog(dir, "App", "你好");
+            IoLog.WriteLog(dir, "App", Thrown());
+            string file = Path.Combine(dir, DateTime.Today.ToString("yyyyMMdd") + ".log");
+            Assert.Equal(new[] { file }, Directory.GetFiles(dir));
+            string[] lines = File.ReadAllLines(file);
+            Assert.Equal(2, lines.Length);
+            Assert.Matches(Stamp + "你好$", lines[0]);
+            Assert.Matches(Stamp + "异常产生.* 消息:坏了 ", lines[1]);
         }
     }
 }
