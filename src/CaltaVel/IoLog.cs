@@ -109,8 +109,8 @@ namespace Dorvitec.Io
             {
                 if (GlobalResource.LogCnString.Trim() == "")
                 {
-                    string bp = AppDomain.CurrentDomain.BaseDirectory.Replace("/", "\\");
-                    bp = bp.EndsWith("\\") ? bp : bp + "\\";
+                    string bp = AppDomain.CurrentDomain.BaseDirectory.Replace('/', Path.DirectorySeparatorChar);
+                    bp = bp.EndsWith(Path.DirectorySeparatorChar) ? bp : bp + Path.DirectorySeparatorChar;
                     GlobalResource.LogCnString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + bp + "log.mdb;Persist Security Info=False";
                 }
                 cnLog = new OleDbConnection(GlobalResource.LogCnString);

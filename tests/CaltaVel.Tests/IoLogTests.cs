@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Dorvitec.Io;
+using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace CaltaVel.Tests
@@ -8,6 +11,34 @@ namespace CaltaVel.Tests
     public class IoLogTests
     {
         private const string Stamp = @"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d : \[App\] ";
+        private static readonly string Db = Path.Combine(AppContext.BaseDirectory, "log.mdb");
+
+        //IoLog 的静态构造函数每个进程只运行一次：先由 log.sql 建好 log.mdb，再首次使用 IoLog
+        static IoLogTests()
+        {
+            File.Delete(Db);
+            Sql(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "log.sql")));
+            GlobalResource.LogToDB = true;
+            RuntimeHelpers.RunClassConstructor(typeof(IoLog).TypeHandle);
+        }
+
+        private static List<string> Sql(string sql)
+        {
+            List<string> rows = new List<string>();
+            using (SqliteConnection cn = new SqliteConnection("Data Source=" + Db))
+            {
+                cn.Open();
+                SqliteCommand com = cn.CreateCommand();
+                com.CommandText = sql;
+                SqliteDataReader r = com.ExecuteReader();
+                while (r.Read())
+                {
+                    rows.Add(r.GetString(0) + " " + r.GetString(1));
+                }
+                r.Close();
+            }
+            return rows;
+        }
 
         private static Exception Thrown()
         {
@@ -24,6 +55,7 @@ namespace CaltaVel.Tests
         [Fact]
         public void WriteLogAppendsMessageThenExceptionLine()
         {
+            GlobalResource.LogToDB = false;
             GlobalResource.IoLogFileIsDate = false;
             string file = Path.GetTempFileName();
             IoLog.WriteLog(file, "App", "你好");
@@ -37,6 +69,7 @@ namespace CaltaVel.Tests
         [Fact]
         public void DateLogAppendsToTodaysFileInsideFolder()
         {
+            GlobalResource.LogToDB = false;
             GlobalResource.IoLogFileIsDate = true;
             string dir = Directory.CreateTempSubdirectory().FullName;
             IoLog.WriteLog(dir, "App", "你好");
@@ -47,6 +80,43 @@ namespace CaltaVel.Tests
             Assert.Equal(2, lines.Length);
             Assert.Matches(Stamp + "你好$", lines[0]);
             Assert.Matches(Stamp + "异常产生.* 消息:坏了 ", lines[1]);
+        }
+
+        [Fact]
+        public void DbLogInsertsMessageAndExceptionRows()
+        {
+            GlobalResource.LogToDB = true;
+            IoLog.WriteLog("", "Db", "你好");
+            IoLog.WriteLog("", "Db", Thrown());
+            List<string> rows = Sql("SELECT Source, Message FROM Log WHERE Source = 'Db' ORDER BY rowid");
+            Assert.Equal(2, rows.Count);
+            Assert.Equal("Db 你好", rows[0]);
+            Assert.Contains(" 消息:坏了 方法:Thrown ", rows[1]);
+        }
+
+        [Fact]
+        public void DbLogWinsOverDailyLog()
+        {
+            GlobalResource.LogToDB = true;
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            IoLog.WriteLog2(dir, "Daily", "你好");
+            Assert.Empty(Directory.GetFiles(dir));
+            Assert.Equal(new[] { "Daily 你好" }, Sql("SELECT Source, Message FROM Log WHERE Source = 'Daily'"));
+        }
+
+        [Fact]
+        public void FailedInsertIsSwallowed()
+        {
+            GlobalResource.LogToDB = true;
+            Sql("ALTER TABLE Log RENAME TO Old");
+            try
+            {
+                IoLog.WriteLogToDB("Lost", "你好");
+            }
+            finally
+            {
+                Sql("ALTER TABLE Old RENAME TO Log");
+            }
         }
     }
 }
