@@ -40,16 +40,26 @@ namespace CaltaVel.Tests
             return rows;
         }
 
-        private static Exception Thrown()
+        //经 WriteLog 记一条信息，再记一个抛出并捕获的异常
+        private static void WriteMessageAndException(string fileName, string source)
         {
+            IoLog.WriteLog(fileName, source, "你好");
             try
             {
                 throw new InvalidOperationException("坏了");
             }
             catch (Exception ex)
             {
-                return ex;
+                IoLog.WriteLog(fileName, source, ex);
             }
+        }
+
+        private static void AssertTwoLines(string file)
+        {
+            string[] lines = File.ReadAllLines(file);
+            Assert.Equal(2, lines.Length);
+            Assert.Matches(Stamp + "你好$", lines[0]);
+            Assert.Matches(Stamp + "异常产生.* 消息:坏了 方法:WriteMessageAndException ", lines[1]);
         }
 
         [Fact]
@@ -58,12 +68,8 @@ namespace CaltaVel.Tests
             GlobalResource.LogToDB = false;
             GlobalResource.IoLogFileIsDate = false;
             string file = Path.GetTempFileName();
-            IoLog.WriteLog(file, "App", "你好");
-            IoLog.WriteLog(file, "App", Thrown());
-            string[] lines = File.ReadAllLines(file);
-            Assert.Equal(2, lines.Length);
-            Assert.Matches(Stamp + "你好$", lines[0]);
-            Assert.Matches(Stamp + "异常产生.* 消息:坏了 方法:Thrown ", lines[1]);
+            WriteMessageAndException(file, "App");
+            AssertTwoLines(file);
         }
 
         [Fact]
@@ -72,26 +78,21 @@ namespace CaltaVel.Tests
             GlobalResource.LogToDB = false;
             GlobalResource.IoLogFileIsDate = true;
             string dir = Directory.CreateTempSubdirectory().FullName;
-            IoLog.WriteLog(dir, "App", "你好");
-            IoLog.WriteLog(dir, "App", Thrown());
+            WriteMessageAndException(dir, "App");
             string file = Path.Combine(dir, DateTime.Today.ToString("yyyyMMdd") + ".log");
             Assert.Equal(new[] { file }, Directory.GetFiles(dir));
-            string[] lines = File.ReadAllLines(file);
-            Assert.Equal(2, lines.Length);
-            Assert.Matches(Stamp + "你好$", lines[0]);
-            Assert.Matches(Stamp + "异常产生.* 消息:坏了 ", lines[1]);
+            AssertTwoLines(file);
         }
 
         [Fact]
         public void DbLogInsertsMessageAndExceptionRows()
         {
             GlobalResource.LogToDB = true;
-            IoLog.WriteLog("", "Db", "你好");
-            IoLog.WriteLog("", "Db", Thrown());
+            WriteMessageAndException("", "Db");
             List<string> rows = Sql("SELECT Source, Message FROM Log WHERE Source = 'Db' ORDER BY rowid");
             Assert.Equal(2, rows.Count);
             Assert.Equal("Db 你好", rows[0]);
-            Assert.Contains(" 消息:坏了 方法:Thrown ", rows[1]);
+            Assert.Contains(" 消息:坏了 方法:WriteMessageAndException ", rows[1]);
         }
 
         [Fact]
