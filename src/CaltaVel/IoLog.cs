@@ -8,6 +8,8 @@ namespace Dorvitec.Io
     public class IoLog
     {
         private static OleDbConnection cnLog;
+        //写文本日志时加锁，多个线程不会同时打开同一日志文件
+        private static readonly object lockLog = new object();
 
         /// <summary>
         /// 写文本日志文件
@@ -30,10 +32,13 @@ namespace Dorvitec.Io
                 return;
             }
             //以下为普通文本日志记录
-            StreamWriter sw;
-            sw = new StreamWriter(fileName, true, Encoding.UTF8);
-            sw.WriteLine(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : [" + source + "] " + message);
-            sw.Close();
+            lock (lockLog)
+            {
+                StreamWriter sw;
+                sw = new StreamWriter(fileName, true, Encoding.UTF8);
+                sw.WriteLine(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : [" + source + "] " + message);
+                sw.Close();
+            }
         }
 
         /// <summary>
@@ -57,10 +62,13 @@ namespace Dorvitec.Io
                 return;
             }
             //以下为普通文本日志记录
-            StreamWriter sw;
-            sw = new StreamWriter(fileName, true, Encoding.UTF8);
-            sw.WriteLine(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : [" + source + "] 异常产生。 来源:" + ex.Source + " 消息:" + ex.Message + " 方法:" + ex.TargetSite.Name + " 堆栈:" + ex.StackTrace);
-            sw.Close();
+            lock (lockLog)
+            {
+                StreamWriter sw;
+                sw = new StreamWriter(fileName, true, Encoding.UTF8);
+                sw.WriteLine(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : [" + source + "] 异常产生。 来源:" + ex.Source + " 消息:" + ex.Message + " 方法:" + ex.TargetSite.Name + " 堆栈:" + ex.StackTrace);
+                sw.Close();
+            }
         }
 
         /// <summary>
@@ -77,10 +85,13 @@ namespace Dorvitec.Io
                 WriteLogToDB(source, message);
                 return;
             }
-            StreamWriter sw;
-            sw = new StreamWriter(dir + Path.DirectorySeparatorChar + DateTime.Today.ToString("yyyyMMdd") + ".log", true, Encoding.UTF8);
-            sw.WriteLine(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : [" + source + "] " + message);
-            sw.Close();
+            lock (lockLog)
+            {
+                StreamWriter sw;
+                sw = new StreamWriter(dir + Path.DirectorySeparatorChar + DateTime.Today.ToString("yyyyMMdd") + ".log", true, Encoding.UTF8);
+                sw.WriteLine(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : [" + source + "] " + message);
+                sw.Close();
+            }
         }
 
         /// <summary>
@@ -97,10 +108,13 @@ namespace Dorvitec.Io
                 WriteLogToDB(source, ex);
                 return;
             }
-            StreamWriter sw;
-            sw = new StreamWriter(dir + Path.DirectorySeparatorChar + DateTime.Today.ToString("yyyyMMdd") + ".log", true, Encoding.UTF8);
-            sw.WriteLine(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : [" + source + "] 异常产生。 来源:" + ex.Source + " 消息:" + ex.Message + " 方法:" + ex.TargetSite.Name + " 堆栈:" + ex.StackTrace);
-            sw.Close();
+            lock (lockLog)
+            {
+                StreamWriter sw;
+                sw = new StreamWriter(dir + Path.DirectorySeparatorChar + DateTime.Today.ToString("yyyyMMdd") + ".log", true, Encoding.UTF8);
+                sw.WriteLine(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : [" + source + "] 异常产生。 来源:" + ex.Source + " 消息:" + ex.Message + " 方法:" + ex.TargetSite.Name + " 堆栈:" + ex.StackTrace);
+                sw.Close();
+            }
         }
 
         static IoLog()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using Dorvitec.Io;
 using Microsoft.Data.Sqlite;
 using Xunit;
@@ -70,6 +71,29 @@ namespace CaltaVel.Tests
             string file = Path.GetTempFileName();
             WriteMessageAndException(file, "App");
             AssertTwoLines(file);
+        }
+
+        //多个线程同时写同一日志文件，不丢行
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ConcurrentWritesToOneFileKeepEveryLine(bool isDate)
+        {
+            GlobalResource.LogToDB = false;
+            GlobalResource.IoLogFileIsDate = isDate;
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            string file = isDate ? Path.Combine(dir, DateTime.Today.ToString("yyyyMMdd") + ".log") : Path.Combine(dir, "app.log");
+            Thread[] threads = new Thread[4];
+            for (int i = 0; i < threads.Length; i++)
+            {
+                threads[i] = new Thread(() => { for (int n = 0; n < 500; n++) IoLog.WriteLog(isDate ? dir : file, "App", "你好"); });
+                threads[i].Start();
+            }
+            foreach (Thread t in threads)
+            {
+                t.Join();
+            }
+            Assert.Equal(2000, File.ReadAllLines(file).Length);
         }
 
         [Fact]
