@@ -149,9 +149,7 @@ namespace Dorvitec.Io
         /// <param name="ex">异常</param>
         public static void WriteLogToDB(string source, Exception ex)
         {
-            string m;
-            m = " 来源:" + ex.Source + " 消息:" + ex.Message + " 方法:" + ex.TargetSite.Name + " 堆栈:" + ex.StackTrace;
-            InsertToDB(source, m);
+            InsertToDB(source, " 来源:" + ex.Source + " 消息:" + ex.Message + " 方法:" + ex.TargetSite.Name + " 堆栈:" + ex.StackTrace);
         }
 
         private static void InsertToDB(string source, string message)
